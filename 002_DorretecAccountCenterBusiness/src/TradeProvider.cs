@@ -1,0 +1,6 @@
+namespace Dorretec.AccountCenter.Business
+{
+    public abstract class TradeProvider
+    {
+    }
+}

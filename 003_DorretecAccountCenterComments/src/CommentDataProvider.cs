@@ -1,0 +1,6 @@
+namespace Dorretec.AccountCenter.Comments
+{
+    public abstract class CommentDataProvider
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Dorretec.AccountCenter.Profile
+{
+    public abstract class PersonalProvider
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Dorretec.SaleSystem.Comments
+{
+    public abstract class CommentProvider
+    {
+    }
+}

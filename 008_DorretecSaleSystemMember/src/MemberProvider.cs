@@ -1,0 +1,6 @@
+namespace Dorretec.SaleSystem.Member
+{
+    public abstract class MemberProvider
+    {
+    }
+}

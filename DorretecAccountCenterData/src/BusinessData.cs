@@ -1,0 +1,8 @@
+using Dorretec.AccountCenter.Business;
+
+namespace Dorretec.AccountCenter.Data
+{
+    public class BusinessData : TradeMasterProvider
+    {
+    }
+}

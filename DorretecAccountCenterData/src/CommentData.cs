@@ -1,0 +1,8 @@
+using Dorretec.AccountCenter.Comments;
+
+namespace Dorretec.AccountCenter.Data
+{
+    public class CommentData : CommentMasterDataProvider
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Dorretec.AccountCenter.Profile;
+
+namespace Dorretec.AccountCenter.Data
+{
+    public class ProfileData : PersonalMasterProvider
+    {
+    }
+}

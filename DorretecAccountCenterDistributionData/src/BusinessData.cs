@@ -1,0 +1,8 @@
+using Dorretec.AccountCenter.Business;
+
+namespace Dorretec.AccountCenter.DistributionData
+{
+    public class BusinessData : TradeSubsiteProvider
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Dorretec.AccountCenter.Comments;
+
+namespace Dorretec.AccountCenter.DistributionData
+{
+    public class CommentData : CommentSubsiteDataProvider
+    {
+    }
+}

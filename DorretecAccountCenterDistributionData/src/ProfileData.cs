@@ -1,0 +1,8 @@
+using Dorretec.AccountCenter.Profile;
+
+namespace Dorretec.AccountCenter.DistributionData
+{
+    public class ProfileData : PersonalSubsiteProvider
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Dorretec.SaleSystem.Comments;
+
+namespace Dorretec.SaleSystem.Data
+{
+    public class CommentData : CommentMasterProvider
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Dorretec.SaleSystem.Member;
+
+namespace Dorretec.SaleSystem.DistributionData
+{
+    public class MemberData : MemberSubsiteProvider
+    {
+    }
+}

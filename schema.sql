@@ -1,0 +1,13 @@
+CREATE TABLE PurchaseOrders (
+    OrderId NVARCHAR(50) NOT NULL PRIMARY KEY,
+    OrderTotal DECIMAL(18, 2) NOT NULL
+);
+
+CREATE TABLE SubsiteEmails (
+    EmailId INT NOT NULL PRIMARY KEY,
+    EmailTo NVARCHAR(256) NOT NULL,
+    Subject NVARCHAR(256) NOT NULL,
+    Body NVARCHAR(4000) NOT NULL,
+    NextTryTime DATETIME NOT NULL,
+    NumberOfFailures INT NOT NULL DEFAULT 0
+);
