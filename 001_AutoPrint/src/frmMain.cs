@@ -596,7 +596,7 @@ namespace AutoPrint
             node = post_doc.SelectSingleNode("printer/pic");
             if (node != null)
             {
-                Image BackImage = System.Drawing.Image.FromFile(string.Format("{0}\\Data\\{1}\\{2}", appPath,_flag, node.InnerText));
+                Image BackImage = new Bitmap(System.Drawing.Image.FromFile(Path.Combine(appPath, "Data", _flag, node.InnerText)));
                 // Pixels per millimetre of paper height, used later to turn template pixel
                 // positions into paper units. Example: a 1000 px tall image on 100 mm paper gives
                 // 10. The paper height must be loaded above first and must not be zero.
@@ -766,7 +766,7 @@ namespace AutoPrint
                     float ht = (float)(float.Parse(arr[1]) / scale / 2.54 * 10);
                     float x = (float)(float.Parse(arr[2]) / scale / 2.54 * 10 + System.Convert.ToDouble(ntxt_offer_x.Value));
                     float y = (float)(float.Parse(arr[3]) / scale / 2.54 * 10 + System.Convert.ToDouble(ntxt_offer_y.Value));
-                    g.DrawString(name, font, brush, new RectangleF(x, y, wd, ht));
+                    g.DrawString(name, font, brush, new RectangleF(x, y, wd, ht), new StringFormat(StringFormatFlags.NoClip));
                 }
             }
 
@@ -821,7 +821,7 @@ namespace AutoPrint
                     float ht = (float)(float.Parse(arr[1]) / scale / 2.54 * 10);
                     float x = (float)(float.Parse(arr[2]) / scale / 2.54 * 10 + System.Convert.ToDouble(ntxt_offer_x.Value));
                     float y = (float)(float.Parse(arr[3]) / scale / 2.54 * 10 + System.Convert.ToDouble(ntxt_offer_y.Value));
-                    g.DrawString(text, font, brush, new RectangleF(x, y, wd, ht));
+                    g.DrawString(text, font, brush, new RectangleF(x, y, wd, ht), new StringFormat(StringFormatFlags.NoClip));
                 }
             }
 
