@@ -13,7 +13,7 @@ namespace Dorretec.Messages
         /// The connection string, in the application's configuration, of the database that holds the
         /// e-mail queue; its providerName picks the ADO.NET provider.
         /// </summary>
-        public const string ConnectionStringName = "Dorretec";
+        private const string ConnectionStringName = "Dorretec";
 
         /// <summary>
         /// Sends every queued subsite e-mail that is due, through the SmtpClient that the
