@@ -45,7 +45,7 @@ namespace Example
                     CommentMasterProvider.CreateInstance(), CommentSubsiteProvider.CreateInstance(),
                     MemberMasterProvider.CreateInstance(), MemberSubsiteProvider.CreateInstance() })
                 {
-                    Console.WriteLine("  " + provider.GetType().BaseType.Name + " -> " + provider.GetType().AssemblyQualifiedName.Split(',')[0] + ", " + provider.GetType().Assembly.GetName().Name);
+                    Console.WriteLine("  " + provider.GetType().BaseType.Name + " -> " + provider.GetType().FullName + ", " + provider.GetType().Assembly.GetName().Name);
                 }
 
                 DataTable orders = new DataTable();
