@@ -40,6 +40,11 @@ namespace Tests
             {
                 Assert.Equal(process.StandardOutput.ReadToEnd(), publicKey);
             }
+            openssl.Arguments = "rsa -in \"" + privateKey + "\" -noout -text";
+            using (Process process = Process.Start(openssl))
+            {
+                Assert.StartsWith("Private-Key: (2048 bit", process.StandardOutput.ReadToEnd());
+            }
         }
 
         [Fact]
@@ -55,6 +60,7 @@ namespace Tests
             Assert.Null(publicKey.SelectSingleNode("//D"));
             Assert.Equal(privateKey.SelectSingleNode("//Modulus").InnerText, publicKey.SelectSingleNode("//Modulus").InnerText);
             Assert.Equal(privateKey.SelectSingleNode("//Exponent").InnerText, publicKey.SelectSingleNode("//Exponent").InnerText);
+            Assert.Equal(2048 / 8, Convert.FromBase64String(publicKey.SelectSingleNode("//Modulus").InnerText).Length);
 
             using (RSACryptoServiceProvider encrypter = new RSACryptoServiceProvider())
             using (RSACryptoServiceProvider decrypter = new RSACryptoServiceProvider())

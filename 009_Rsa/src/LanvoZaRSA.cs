@@ -11,7 +11,7 @@ namespace Rsa
         /// <summary>
         /// One key pair per instance, so both getters return halves of the same pair.
         /// </summary>
-        RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(1024);
+        RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(2048);
 
         /// <summary>
         /// 获得公钥

@@ -31,7 +31,7 @@ namespace Rsa
             start.RedirectStandardOutput = true; //由调用程序获取输出信息
 
             start.Arguments = cmd;//相当于在DOS命令行中执行的语句
-            start.Arguments = String.Format("genrsa -out \"{0}rsa_private_key.pem\" 1024", filePath);
+            start.Arguments = String.Format("genrsa -out \"{0}rsa_private_key.pem\" 2048", filePath);
             p.StartInfo = start;//设置启动参数
 
             p.Start();
