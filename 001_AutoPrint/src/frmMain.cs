@@ -455,23 +455,24 @@ namespace AutoPrint
                         string name = Path.GetFileName(ZipEn.Name);
                         if (name != string.Empty)
                         {
-                            // An entry with zero compressed size ends extraction entirely; any
-                            // entries after it are not written.
+                            // An entry with zero compressed size is skipped; the entries after
+                            // it are still written.
                             if (ZipEn.CompressedSize == 0)
-                                break;
+                                continue;
 
-                            FileStream fs = File.Create(string.Format("{0}\\{1}", dataDir, name));
-                            int len = 2048;
-                            byte[] bts = new byte[2048];
-                            while (true)
+                            using (FileStream fs = File.Create(string.Format("{0}\\{1}", dataDir, name)))
                             {
-                                len = sourceZip.Read(bts, 0, bts.Length);
-                                if (len > 0)
-                                    fs.Write(bts, 0, len);
-                                else
-                                    break;
+                                int len = 2048;
+                                byte[] bts = new byte[2048];
+                                while (true)
+                                {
+                                    len = sourceZip.Read(bts, 0, bts.Length);
+                                    if (len > 0)
+                                        fs.Write(bts, 0, len);
+                                    else
+                                        break;
+                                }
                             }
-                            fs.Close();
                         }
                     }
                     sourceZip.Close();
@@ -596,7 +597,9 @@ namespace AutoPrint
             node = post_doc.SelectSingleNode("printer/pic");
             if (node != null)
             {
-                Image BackImage = new Bitmap(System.Drawing.Image.FromFile(Path.Combine(appPath, "Data", _flag, node.InnerText)));
+                Image BackImage;
+                using (Image file = System.Drawing.Image.FromFile(Path.Combine(appPath, "Data", _flag, node.InnerText)))
+                    BackImage = new Bitmap(file);
                 // Pixels per millimetre of paper height, used later to turn template pixel
                 // positions into paper units. Example: a 1000 px tall image on 100 mm paper gives
                 // 10. The paper height must be loaded above first and must not be zero.
@@ -629,8 +632,14 @@ namespace AutoPrint
                     float x = float.Parse(arr[2]);
                     float y = float.Parse(arr[3]);
                     g.DrawString(name, font, brush, new RectangleF(x, y, wd, ht));
+                    font.Dispose();
                 }
+                // The previous package's picture is released once the new one shows.
+                Image previous = pictureBox1.Image;
                 pictureBox1.Image = BackImage;
+                if (previous != null)
+                    previous.Dispose();
+                brush.Dispose();
                 g.Dispose();
 
             }
@@ -782,6 +791,7 @@ namespace AutoPrint
         {
             Brush brush = new SolidBrush(Color.Black);
             Pen pen = new Pen(brush);
+            StringFormat format = new StringFormat(StringFormatFlags.NoClip);
             XmlNode orderNode = null;
             //移除当前快递单
             if (data_doc.SelectSingleNode("orders").ChildNodes.Count > 0)
@@ -821,9 +831,13 @@ namespace AutoPrint
                     float ht = (float)(float.Parse(arr[1]) / scale / 2.54 * 10);
                     float x = (float)(float.Parse(arr[2]) / scale / 2.54 * 10 + System.Convert.ToDouble(ntxt_offer_x.Value));
                     float y = (float)(float.Parse(arr[3]) / scale / 2.54 * 10 + System.Convert.ToDouble(ntxt_offer_y.Value));
-                    g.DrawString(text, font, brush, new RectangleF(x, y, wd, ht), new StringFormat(StringFormatFlags.NoClip));
+                    g.DrawString(text, font, brush, new RectangleF(x, y, wd, ht), format);
+                    font.Dispose();
                 }
             }
+            format.Dispose();
+            pen.Dispose();
+            brush.Dispose();
 
         }
 
