@@ -29,18 +29,18 @@ namespace AutoPrint
         private PrintDocument print_doc;
         private PrintDialog printDialog1;
         private PictureBox pictureBox1;
-        private ButtonX btn_setting;
+        private ButtonX btn_print;
         private ButtonX btn_loading;
         private ButtonX btn_adjust;
         private DevComponents.DotNetBar.Controls.GroupPanel gp_params;
-        private NumericUpDown ntxt_offer_x;
+        private NumericUpDown ntxt_offset_x;
         private Label label1;
         private Label label3;
         private NumericUpDown ntxt_post_h;
         private NumericUpDown ntxt_post_w;
         private Label label4;
         private Label label2;
-        private NumericUpDown ntxt_offer_y;
+        private NumericUpDown ntxt_offset_y;
         private OpenFileDialog openFileDialog1;
         private string appPath;
         private Timer timer1;
@@ -70,7 +70,7 @@ namespace AutoPrint
             this.print_doc = new System.Drawing.Printing.PrintDocument();
             this.printDialog1 = new System.Windows.Forms.PrintDialog();
             this.pictureBox1 = new System.Windows.Forms.PictureBox();
-            this.btn_setting = new DevComponents.DotNetBar.ButtonX();
+            this.btn_print = new DevComponents.DotNetBar.ButtonX();
             this.btn_loading = new DevComponents.DotNetBar.ButtonX();
             this.btn_adjust = new DevComponents.DotNetBar.ButtonX();
             this.gp_params = new DevComponents.DotNetBar.Controls.GroupPanel();
@@ -79,8 +79,8 @@ namespace AutoPrint
             this.ntxt_post_w = new System.Windows.Forms.NumericUpDown();
             this.label4 = new System.Windows.Forms.Label();
             this.label2 = new System.Windows.Forms.Label();
-            this.ntxt_offer_y = new System.Windows.Forms.NumericUpDown();
-            this.ntxt_offer_x = new System.Windows.Forms.NumericUpDown();
+            this.ntxt_offset_y = new System.Windows.Forms.NumericUpDown();
+            this.ntxt_offset_x = new System.Windows.Forms.NumericUpDown();
             this.label1 = new System.Windows.Forms.Label();
             this.openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
             this.timer1 = new System.Windows.Forms.Timer(this.components);
@@ -92,8 +92,8 @@ namespace AutoPrint
             this.gp_params.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.ntxt_post_h)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.ntxt_post_w)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.ntxt_offer_y)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.ntxt_offer_x)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.ntxt_offset_y)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.ntxt_offset_x)).BeginInit();
             this.SuspendLayout();
             // 
             // printDialog1
@@ -113,17 +113,17 @@ namespace AutoPrint
             this.pictureBox1.TabStop = false;
             this.pictureBox1.SizeChanged += new System.EventHandler(this.pictureBox1_SizeChanged);
             // 
-            // btn_setting
+            // btn_print
             // 
-            this.btn_setting.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
-            this.btn_setting.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
-            this.btn_setting.ColorTable = DevComponents.DotNetBar.eButtonColor.OrangeWithBackground;
-            this.btn_setting.Location = new System.Drawing.Point(172, 720);
-            this.btn_setting.Name = "btn_setting";
-            this.btn_setting.Size = new System.Drawing.Size(75, 23);
-            this.btn_setting.TabIndex = 5;
-            this.btn_setting.Text = "打印";
-            this.btn_setting.Click += new System.EventHandler(this.btn_setting_Click);
+            this.btn_print.AccessibleRole = System.Windows.Forms.AccessibleRole.PushButton;
+            this.btn_print.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this.btn_print.ColorTable = DevComponents.DotNetBar.eButtonColor.OrangeWithBackground;
+            this.btn_print.Location = new System.Drawing.Point(172, 720);
+            this.btn_print.Name = "btn_print";
+            this.btn_print.Size = new System.Drawing.Size(75, 23);
+            this.btn_print.TabIndex = 5;
+            this.btn_print.Text = "打印";
+            this.btn_print.Click += new System.EventHandler(this.btn_print_Click);
             // 
             // btn_loading
             // 
@@ -164,8 +164,8 @@ namespace AutoPrint
             this.gp_params.Controls.Add(this.ntxt_post_w);
             this.gp_params.Controls.Add(this.label4);
             this.gp_params.Controls.Add(this.label2);
-            this.gp_params.Controls.Add(this.ntxt_offer_y);
-            this.gp_params.Controls.Add(this.ntxt_offer_x);
+            this.gp_params.Controls.Add(this.ntxt_offset_y);
+            this.gp_params.Controls.Add(this.ntxt_offset_x);
             this.gp_params.Controls.Add(this.label1);
             this.gp_params.Location = new System.Drawing.Point(0, 596);
             this.gp_params.Name = "gp_params";
@@ -253,29 +253,29 @@ namespace AutoPrint
             this.label2.TabIndex = 3;
             this.label2.Text = "x";
             // 
-            // ntxt_offer_y
+            // ntxt_offset_y
             // 
-            this.ntxt_offer_y.Location = new System.Drawing.Point(150, 3);
-            this.ntxt_offer_y.Minimum = new decimal(new int[] {
+            this.ntxt_offset_y.Location = new System.Drawing.Point(150, 3);
+            this.ntxt_offset_y.Minimum = new decimal(new int[] {
             200,
             0,
             0,
             -2147483648});
-            this.ntxt_offer_y.Name = "ntxt_offer_y";
-            this.ntxt_offer_y.Size = new System.Drawing.Size(54, 21);
-            this.ntxt_offer_y.TabIndex = 2;
+            this.ntxt_offset_y.Name = "ntxt_offset_y";
+            this.ntxt_offset_y.Size = new System.Drawing.Size(54, 21);
+            this.ntxt_offset_y.TabIndex = 2;
             // 
-            // ntxt_offer_x
+            // ntxt_offset_x
             // 
-            this.ntxt_offer_x.Location = new System.Drawing.Point(75, 3);
-            this.ntxt_offer_x.Minimum = new decimal(new int[] {
+            this.ntxt_offset_x.Location = new System.Drawing.Point(75, 3);
+            this.ntxt_offset_x.Minimum = new decimal(new int[] {
             200,
             0,
             0,
             -2147483648});
-            this.ntxt_offer_x.Name = "ntxt_offer_x";
-            this.ntxt_offer_x.Size = new System.Drawing.Size(58, 21);
-            this.ntxt_offer_x.TabIndex = 1;
+            this.ntxt_offset_x.Name = "ntxt_offset_x";
+            this.ntxt_offset_x.Size = new System.Drawing.Size(58, 21);
+            this.ntxt_offset_x.TabIndex = 1;
             // 
             // label1
             // 
@@ -339,7 +339,7 @@ namespace AutoPrint
             this.ClientSize = new System.Drawing.Size(898, 755);
             this.Controls.Add(this.gp_params);
             this.Controls.Add(this.btn_adjust);
-            this.Controls.Add(this.btn_setting);
+            this.Controls.Add(this.btn_print);
             this.Controls.Add(this.btn_loading);
             this.Controls.Add(this.pictureBox1);
             this.Icon = ((System.Drawing.Icon)(resources.GetObject("$this.Icon")));
@@ -354,8 +354,8 @@ namespace AutoPrint
             this.gp_params.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.ntxt_post_h)).EndInit();
             ((System.ComponentModel.ISupportInitialize)(this.ntxt_post_w)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.ntxt_offer_y)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.ntxt_offer_x)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.ntxt_offset_y)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.ntxt_offset_x)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();
 
@@ -491,7 +491,7 @@ namespace AutoPrint
         /// </summary>
         /// <param name="sender">按钮</param>
         /// <param name="e">事件</param>
-        private void btn_setting_Click(object sender, EventArgs e)
+        private void btn_print_Click(object sender, EventArgs e)
         {
             // Printing needs both the orders root and the printer/size node; the check fails for a
             // package that was never loaded or that failed to load.
@@ -500,11 +500,11 @@ namespace AutoPrint
                 MessageBoxEx.Show("数据文件出错，请打开新的数据文件！");
                 return;
             }
-            this. btn_setting.Enabled = false;
+            this.btn_print.Enabled = false;
             if (!(data_doc.SelectSingleNode("orders").ChildNodes.Count > 0))
             {
                 MessageBoxEx.Show("快递单数据为空，请打开新的数据文件！");
-                this.btn_setting.Enabled = true;
+                this.btn_print.Enabled = true;
                 return;
             }
             if (printDialog1.ShowDialog() == DialogResult.OK)
@@ -522,7 +522,7 @@ namespace AutoPrint
                 // sent by the timer after EndPrint.
                 print_doc.Print();
             }
-            this.btn_setting.Enabled = true;
+            this.btn_print.Enabled = true;
         }
 
         /// <summary>
@@ -773,8 +773,8 @@ namespace AutoPrint
                     // calibration page shows field names exactly where order text will land.
                     float wd = (float)((float.Parse(arr[0]) + 5) / scale / 2.54 * 10);
                     float ht = (float)(float.Parse(arr[1]) / scale / 2.54 * 10);
-                    float x = (float)(float.Parse(arr[2]) / scale / 2.54 * 10 + System.Convert.ToDouble(ntxt_offer_x.Value));
-                    float y = (float)(float.Parse(arr[3]) / scale / 2.54 * 10 + System.Convert.ToDouble(ntxt_offer_y.Value));
+                    float x = (float)(float.Parse(arr[2]) / scale / 2.54 * 10 + System.Convert.ToDouble(ntxt_offset_x.Value));
+                    float y = (float)(float.Parse(arr[3]) / scale / 2.54 * 10 + System.Convert.ToDouble(ntxt_offset_y.Value));
                     g.DrawString(name, font, brush, new RectangleF(x, y, wd, ht), new StringFormat(StringFormatFlags.NoClip));
                 }
             }
@@ -829,8 +829,8 @@ namespace AutoPrint
                     // the X offset.
                     float wd = (float)((float.Parse(arr[0]) + 5) / scale / 2.54 * 10);
                     float ht = (float)(float.Parse(arr[1]) / scale / 2.54 * 10);
-                    float x = (float)(float.Parse(arr[2]) / scale / 2.54 * 10 + System.Convert.ToDouble(ntxt_offer_x.Value));
-                    float y = (float)(float.Parse(arr[3]) / scale / 2.54 * 10 + System.Convert.ToDouble(ntxt_offer_y.Value));
+                    float x = (float)(float.Parse(arr[2]) / scale / 2.54 * 10 + System.Convert.ToDouble(ntxt_offset_x.Value));
+                    float y = (float)(float.Parse(arr[3]) / scale / 2.54 * 10 + System.Convert.ToDouble(ntxt_offset_y.Value));
                     g.DrawString(text, font, brush, new RectangleF(x, y, wd, ht), format);
                     font.Dispose();
                 }

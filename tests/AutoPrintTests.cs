@@ -163,7 +163,7 @@ namespace Tests
             List<string> messages = Run(Package("顺丰速运", Orders), form =>
             {
                 Field<PrintDocument>(form, "print_doc").PrintPage += (s, e) => pages++;
-                Field<Button>(form, "btn_setting").PerformClick();
+                Field<Button>(form, "btn_print").PerformClick();
             }, (form, shown) => shown.Count > 0);
 
             Assert.Equal(2, pages);
@@ -197,12 +197,12 @@ namespace Tests
         {
             Assert.Equal(new[] { "数据文件出错，请打开新的数据文件！", "数据文件出错，请打开新的数据文件！" }, Run(null, form =>
             {
-                Field<Button>(form, "btn_setting").PerformClick();
+                Field<Button>(form, "btn_print").PerformClick();
                 Field<Button>(form, "btn_adjust").PerformClick();
             }, (form, shown) => shown.Count == 2));
 
             Assert.Equal(new[] { "快递单数据为空，请打开新的数据文件！" }, Run(Package("顺丰速运", "<orders />"),
-                form => Field<Button>(form, "btn_setting").PerformClick(), (form, shown) => shown.Count == 1));
+                form => Field<Button>(form, "btn_print").PerformClick(), (form, shown) => shown.Count == 1));
 
             Assert.Equal(new[] { "错误的文件格式！" }, Run(null,
                 form => Drop(form, Path.Combine(Path.GetTempPath(), "orders.zip")), (form, shown) => shown.Count == 1));
