@@ -374,8 +374,7 @@ namespace AutoPrint
             data_doc = new XmlDocument();
             // StandardPrintController prints without the built-in progress dialog, which matters
             // because pages are sent repeatedly by the timer.
-            PrintController controller = new StandardPrintController();
-            print_doc.PrintController = controller;
+            print_doc.PrintController = new StandardPrintController();
             print_doc.PrintPage += new PrintPageEventHandler(print_doc_PrintPage);
             print_doc.EndPrint += new PrintEventHandler(print_doc_EndPrint);
             
@@ -399,8 +398,7 @@ namespace AutoPrint
             currentShopname = shopName;
             post_doc = new XmlDocument();
             data_doc = new XmlDocument();
-            PrintController controller = new StandardPrintController();
-            print_doc.PrintController = controller;
+            print_doc.PrintController = new StandardPrintController();
             print_doc.PrintPage += new PrintPageEventHandler(print_doc_PrintPage);
             print_doc.EndPrint += new PrintEventHandler(print_doc_EndPrint);
 
@@ -912,7 +910,7 @@ namespace AutoPrint
         /// </summary>
         private int mm2inper(double mm)
         {
-            return System.Convert.ToInt32(((double)(mm / 2.54 * 10)));
+            return System.Convert.ToInt32(mm / 2.54 * 10);
         }
         #endregion
 

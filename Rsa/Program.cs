@@ -17,7 +17,6 @@ namespace Rsa
                 filePath = args[0] + "\\";
             }
 
-            string cmd = "";
             //设置要启动的应用程序
             ProcessStartInfo start = new ProcessStartInfo();
             // This path is relative, so it resolves against the working directory.
@@ -30,8 +29,7 @@ namespace Rsa
 
             start.RedirectStandardOutput = true; //由调用程序获取输出信息
 
-            start.Arguments = cmd;//相当于在DOS命令行中执行的语句
-            start.Arguments = String.Format("genrsa -out \"{0}rsa_private_key.pem\" 2048", filePath);
+            start.Arguments = String.Format("genrsa -out \"{0}rsa_private_key.pem\" 2048", filePath);//相当于在DOS命令行中执行的语句
             p.StartInfo = start;//设置启动参数
 
             p.Start();
